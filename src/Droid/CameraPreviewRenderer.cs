@@ -1,0 +1,112 @@
+using Android.Content;
+using Android.Hardware;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Solmenix;
+using Solmenix.Droid;
+using Camera = Android.Hardware.Camera;
+
+using Android.Util;
+
+
+namespace Solmenix.Droid
+{
+    public class CameraPreviewRenderer : ViewRenderer<Solmenix.CameraPreview, CameraPreview>
+    {
+        CameraPreview cameraPreview;
+        PictureCatch oPic;
+        Solmenix.CameraPreview neTemp;
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Solmenix.CameraPreview> e)
+        {
+            base.OnElementChanged(e);
+
+            // The native preview and the photo callback are created once per renderer, even if the
+            // element is replaced later.
+            if (this.Control == null)
+            {
+                cameraPreview = new CameraPreview(this.Context);
+                this.SetNativeControl(cameraPreview);
+
+                oPic = new PictureCatch();
+                oPic.OnPictureCatch_AngleRotation_Change += OPic_OnPictureCatch_AngleRotation_Change;
+                oPic.OnFotoTomada += OPic_OnFotoTomada;
+            }
+
+            if (e.OldElement != null)
+            {
+                e.OldElement.OnTakePhoto -= NewElement_OnTakePhoto;
+            }
+
+            if (e.NewElement != null)
+            {
+                neTemp = e.NewElement;
+
+
+
+
+                // The element's Camera value is cast to the Android camera index, and that camera
+                // is opened for each new element.
+                cameraPreview.Preview = Camera.Open((int)neTemp.Camera);
+
+                neTemp.OnTakePhoto += NewElement_OnTakePhoto;
+
+
+                // These sizes are copied once when the element is attached. Later changes in the
+                // native preview are not pushed to the element.
+                neTemp.maxHeight = cameraPreview.maxHeight;
+                neTemp.maxWidth = cameraPreview.maxWidth;
+                neTemp.WidthPixels = cameraPreview.WidthPixels;
+                neTemp.OnRealPixelsPreview_Change += NeTemp_OnRealPixelsPreview_Change;
+
+
+                // The lambdas read neTemp when they run, so they reach whichever element is
+                // current.
+                cameraPreview.OnCameraPreview_Touch += (x, y) => { neTemp.CameraPreview_Touch(x, y); };
+                cameraPreview.OnCameraPreview_SurfaceChanged += () => { neTemp.CameraPreview_SurfaceChanged(); };
+            }
+        }
+
+        private void OPic_OnFotoTomada(string fullPath)
+        {
+            neTemp.FotoTomada(fullPath);
+        }
+
+        private void NeTemp_OnRealPixelsPreview_Change(int a)
+        {
+            oPic.RealPixelsPreview = a;
+        }
+        private void OPic_OnPictureCatch_AngleRotation_Change(int _angleRotation)
+        {
+            neTemp.PictureCatch_AngleRotation_Change(_angleRotation);
+        }
+
+        private void NewElement_OnTakePhoto(object sender, Point[] puntos)
+        {
+            oPic.puntos = puntos;
+            cameraPreview.Preview.EnableShutterSound(true);
+
+            // PictureCatch is passed both as the shutter callback and as the JPEG callback. The
+            // raw callback is null.
+            cameraPreview.Preview.TakePicture(oPic, null, oPic);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Control.Preview.Release();
+            }
+
+            base.Dispose(disposing);
+        }
+        public int maxWidth
+        {
+            get { return cameraPreview.maxWidth; }
+        }
+        public int maxHeight
+        {
+            get { return cameraPreview.maxHeight; }
+        }
+    }
+}
