@@ -97,12 +97,12 @@ namespace Solmenix
                     btnEntrar.IsEnabled = true;
                     btnSincronizarBD.IsEnabled = true;
                     removeActivityIndicator();
-                    // A true result from actualizaBD is shown as an alert and false as success,
+                    // A true result from actualizaBD is shown as success and false as an alert,
                     // and ErrorDesc carries the message in both cases.
                     if (resp) {
-                        DisplayAlert("Alerta", oSup.ErrorDesc, "OK");
-                    } else {
                         DisplayAlert("Éxito", oSup.ErrorDesc, "OK");
+                    } else {
+                        DisplayAlert("Alerta", oSup.ErrorDesc, "OK");
                     }
                         
                 });

@@ -8,6 +8,8 @@ using Camera = Android.Hardware.Camera;
 
 using Android.Util;
 
+[assembly: ExportRenderer(typeof(Solmenix.CameraPreview), typeof(CameraPreviewRenderer))]
+
 
 namespace Solmenix.Droid
 {

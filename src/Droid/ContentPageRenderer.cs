@@ -7,6 +7,8 @@ using Android.Graphics.Drawables;
 using Context = Android.Content.Context;
 using Solmenix.Droid;
 
+[assembly: ExportRenderer(typeof(ContentPage), typeof(ContentPageRenderer))]
+
 namespace Solmenix.Droid
 {
     public class ContentPageRenderer :PageRenderer
