@@ -152,7 +152,7 @@ namespace Solmenix.Phone
             foreach (var owner in new Element[] { root }.Concat(root.Descendants()))
                 foreach (var field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (field.GetValue(owner) is Element e && !names.ContainsKey(e))
-                        names[e] = field.Name;
+                        names[e] = field.Name.Replace("k__BackingField", "").Trim('<', '>');
             foreach (var page in ShownPages)
                 foreach (var element in new Element[] { page }.Concat(page.Descendants()))
                     yield return (names.TryGetValue(element, out var n) ? n : null, element);
@@ -176,7 +176,7 @@ namespace Solmenix.Phone
         };
 
         /// <summary>The element on screen with that name, or else with that text.</summary>
-        Element Find(string name)
+        public Element Find(string name)
         {
             var all = Elements().Where(x => OnScreen(x.element)).ToList();
             return all.FirstOrDefault(x => x.name == name).element
@@ -250,6 +250,8 @@ namespace Solmenix.Phone
                 Console.WriteLine("  {0} {1}{2}{3}{4}{5}", name ?? "-", element.GetType().Name,
                     text == null ? "" : " \"" + text + "\"", hint == null ? "" : " (" + hint + ")",
                     v.IsEnabled ? "" : " disabled", OnScreen(element) ? "" : " hidden");
+                if (element is BoxView box)
+                    Console.WriteLine("      {0} x {1} at {2}, {3}", box.WidthRequest, box.HeightRequest, box.Margin.Left, box.Margin.Top);
                 if (element is ListView list && OnScreen(list))
                 {
                     int i = 1;
