@@ -1,9 +1,9 @@
 // Stand-in for the wsSolmenix web service: SOAP 1.1 (as the ASMX service the app was made for) on
-// this machine, answering from the records of data.json and keeping the photos it receives.
+// this machine, answering from the records of data.json and keeping the photos it receives. It
+// serves the contract the app's client declares.
 using System;
 using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -12,29 +12,13 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
+using Solmenix.Droid.wsSolmenix;
 using SoapCore;
 
 namespace wsSolmenix.Server
 {
-    [ServiceContract(Namespace = "http://tempuri.org/", Name = "wsSolmenixSoap")]
-    [XmlSerializerFormat]
-    public interface IwsSolmenixSoap
-    {
-        [OperationContract(Action = "http://tempuri.org/Usuarios_Listado")]
-        string[] Usuarios_Listado();
-
-        [OperationContract(Action = "http://tempuri.org/Edificio_Listado")]
-        string[] Edificio_Listado();
-
-        [OperationContract(Action = "http://tempuri.org/Depto_Listado")]
-        string[] Depto_Listado();
-
-        [OperationContract(Action = "http://tempuri.org/Depto_Lectura")]
-        string[] Depto_Lectura(int ID_Depto, int ID_Edificio, DateTime fecha, float lectura, int ID_Usuario, byte[] imagen, string ruta);
-    }
-
     /// <summary>Each answer is an array with the JSON of one record a string.</summary>
-    public class WsSolmenixService : IwsSolmenixSoap
+    public class WsSolmenixService : wsSolmenixSoap
     {
         readonly JObject data;
         readonly string photoFolder;
@@ -102,9 +86,11 @@ namespace wsSolmenix.Server
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(uri.GetLeftPart(UriPartial.Authority));
             builder.Services.AddSoapCore();
-            builder.Services.AddSingleton<IwsSolmenixSoap>(new WsSolmenixService(dataFile, photoFolder));
+            var service = new WsSolmenixService(dataFile, photoFolder);
+            builder.Services.AddSingleton(service);
+            builder.Services.AddSingleton<wsSolmenixSoap>(service);
             var app = builder.Build();
-            ((IApplicationBuilder)app).UseSoapEndpoint<IwsSolmenixSoap>(uri.AbsolutePath, new SoapEncoderOptions(), SoapSerializer.XmlSerializer);
+            ((IApplicationBuilder)app).UseSoapEndpoint<wsSolmenixSoap>(uri.AbsolutePath, new SoapEncoderOptions(), SoapSerializer.XmlSerializer);
             app.StartAsync().Wait();
             return app;
         }

@@ -35,7 +35,7 @@ namespace Solmenix.Tests
         public string Photos { get; }
         public WebApplication Server { get; }
         public Phone.Phone Phone { get; }
-        public WsSolmenixService Service => (WsSolmenixService)Server.Services.GetRequiredService<IwsSolmenixSoap>();
+        public WsSolmenixService Service => Server.Services.GetRequiredService<WsSolmenixService>();
         public Page Shown => Phone.ShownPages.Last();
 
         public void Do(params string[] commands)
