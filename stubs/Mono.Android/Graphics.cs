@@ -35,7 +35,7 @@ namespace Android.Graphics
             using (var paint = new SKPaint { IsAntialias = filter })
             {
                 canvas.Translate(-bounds.Left, -bounds.Top);
-                canvas.Concat(ref matrix);
+                canvas.Concat(in matrix);
                 canvas.DrawBitmap(part, 0, 0, paint);
             }
             return new Bitmap(result);
@@ -51,7 +51,6 @@ namespace Android.Graphics
         public sealed class CompressFormat
         {
             public static readonly CompressFormat Jpeg = new CompressFormat(SKEncodedImageFormat.Jpeg);
-            public static readonly CompressFormat Png = new CompressFormat(SKEncodedImageFormat.Png);
 
             internal readonly SKEncodedImageFormat Skia;
 
