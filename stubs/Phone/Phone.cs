@@ -65,8 +65,11 @@ namespace Solmenix.Phone
         public void Pump(int ms = 0)
         {
             var until = DateTime.Now.AddMilliseconds(ms);
-            while (Looper.MainLooper.RunNext(TimeSpan.Zero) || DateTime.Now < until && Looper.MainLooper.RunNext(until - DateTime.Now) || Settle())
+            while (true)
             {
+                var left = until - DateTime.Now;
+                if (!Looper.MainLooper.RunNext(left > TimeSpan.Zero ? left : TimeSpan.Zero) && !Settle())
+                    break;
             }
             var page = ShownPages.Last();
             if (page != shownPage)
