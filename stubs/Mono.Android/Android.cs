@@ -243,7 +243,6 @@ namespace Android.Views
         public int Width { get; private set; }
         public int Height { get; private set; }
         public bool IsAttachedToWindow { get; private set; }
-        public IReadOnlyList<View> Children => children;
 
         public void AddView(View child)
         {

@@ -266,8 +266,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public Application Application { get; }
 
-        public IEnumerable<IVisualElementRenderer> Renderers => renderers.Values;
-
         public IVisualElementRenderer GetRenderer(Element element) => renderers.TryGetValue(element, out var r) ? r : null;
 
         void Enter(Element element)
@@ -302,7 +300,7 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>Lays out the root on the screen, then each renderer to its element's bounds in pixels.</summary>
-        public void Traverse()
+        void Traverse()
         {
             traversalScheduled = false;
             var root = Application.MainPage;

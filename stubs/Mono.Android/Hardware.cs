@@ -15,9 +15,7 @@ namespace Android.Hardware
 
         Camera(int cameraId) { this.cameraId = cameraId; }
 
-        public bool Previewing { get; private set; }
-        public Android.Views.ISurfaceHolder PreviewDisplay { get; private set; }
-        public int DisplayOrientation { get; private set; }
+        bool previewing;
 
         /// <summary>Camera 0 is the rear one, 1 the front one; each opens once until released.</summary>
         public static Camera Open(int cameraId)
@@ -30,13 +28,18 @@ namespace Android.Hardware
 
         public Parameters GetParameters() => parameters;
 
-        public void SetPreviewDisplay(Android.Views.ISurfaceHolder holder) => PreviewDisplay = holder;
+        /// <summary>There is no screen here: the preview goes nowhere, at any orientation.</summary>
+        public void SetPreviewDisplay(Android.Views.ISurfaceHolder holder)
+        {
+        }
 
-        public void SetDisplayOrientation(int degrees) => DisplayOrientation = degrees;
+        public void SetDisplayOrientation(int degrees)
+        {
+        }
 
-        public void StartPreview() => Previewing = true;
+        public void StartPreview() => previewing = true;
 
-        public void StopPreview() => Previewing = false;
+        public void StopPreview() => previewing = false;
 
         public bool EnableShutterSound(bool enabled)
         {
@@ -47,9 +50,9 @@ namespace Android.Hardware
         /// <summary>Calls the shutter, then hands the JPEG of a picture at the camera's largest size.</summary>
         public void TakePicture(IShutterCallback shutter, IPictureCallback raw, IPictureCallback jpeg)
         {
-            if (!Previewing)
+            if (!previewing)
                 throw new Java.Lang.RuntimeException("takePicture failed");
-            Previewing = false;
+            previewing = false;
             Android.OS.Looper.MainLooper.Post(() =>
             {
                 if (shutterSound)
@@ -84,7 +87,7 @@ namespace Android.Hardware
 
         public void Release()
         {
-            Previewing = false;
+            previewing = false;
             opened[cameraId] = false;
         }
 
