@@ -55,22 +55,34 @@ namespace DeviceMotion.Plugin
         public static IDeviceMotion Current { get; } = new Accelerometer();
     }
 
-    /// <summary>Reports a reading to its listeners each time the phone is tilted, while started.</summary>
+    /// <summary>Keeps the phone's reading, upright until the first tilt, and reports it to its listeners after each Start and each tilt.</summary>
     public class Accelerometer : IDeviceMotion
     {
         readonly HashSet<MotionSensorType> started = new HashSet<MotionSensorType>();
+        MotionVector reading = new MotionVector { X = 0, Y = 9.8 };
 
         public event SensorValueChangedEventHandler SensorValueChanged;
 
-        public void Start(MotionSensorType sensorType, MotionSensorDelay interval = MotionSensorDelay.Default) => started.Add(sensorType);
+        /// <summary>Starts the sensor; its first sample reaches the listeners on the main thread.</summary>
+        public void Start(MotionSensorType sensorType, MotionSensorDelay interval = MotionSensorDelay.Default)
+        {
+            started.Add(sensorType);
+            Android.OS.Looper.MainLooper.Post(Report);
+        }
 
         public void Stop(MotionSensorType sensorType) => started.Remove(sensorType);
 
-        /// <summary>Gravity along the screen's X (to the right) and Y (up), in m/s².</summary>
+        /// <summary>Gravity along the screen's X (to the right) and Y (up), in m/s²; the phone stays so until the next tilt.</summary>
         public void Tilt(double x, double y)
         {
+            reading = new MotionVector { X = x, Y = y };
+            Report();
+        }
+
+        void Report()
+        {
             if (started.Contains(MotionSensorType.Accelerometer))
-                SensorValueChanged?.Invoke(this, new SensorValueChangedEventArgs { SensorType = MotionSensorType.Accelerometer, Value = new MotionVector { X = x, Y = y } });
+                SensorValueChanged?.Invoke(this, new SensorValueChangedEventArgs { SensorType = MotionSensorType.Accelerometer, Value = reading });
         }
     }
 }

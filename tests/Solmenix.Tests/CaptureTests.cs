@@ -31,6 +31,18 @@ namespace Solmenix.Tests
         }
 
         [Fact]
+        public void PhoneTiltedBeforeTheCameraOpensGivesTheSidewaysCut()
+        {
+            using (var t = new TestPhone())
+            {
+                t.Do("tilt 9.8 0");
+                t.Capture();
+                using (var photo = SKBitmap.Decode(TestPhone.Depto(2).Mle_Imagen_Ruta))
+                    Assert.Equal((667, 889), (photo.Width, photo.Height));
+            }
+        }
+
+        [Fact]
         public void TouchesWithin500MsAreIgnoredAndVolverClosesTheCamera()
         {
             using (var t = new TestPhone())

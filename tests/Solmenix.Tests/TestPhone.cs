@@ -29,6 +29,7 @@ namespace Solmenix.Tests
                 System.Environment.SetEnvironmentVariable("WSSOLMENIX_URL", "http://127.0.0.1:9/wsSolmenix.asmx");
             }
             Phone = new Phone.Phone();
+            Phone.Do("tilt 0 9.8"); // every test's phone starts upright
         }
 
         public string Root { get; }
