@@ -91,7 +91,7 @@ namespace Solmenix.Phone
             {
                 if (DateTime.Now > until)
                     return false;
-                Looper.MainLooper.RunNext(TimeSpan.FromMilliseconds(50));
+                Settle();
             }
             Pump();
             return true;
