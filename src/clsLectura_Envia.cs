@@ -19,8 +19,8 @@ namespace Solmenix
 
         public bool enviaLectura()
         {
-            // Rejected only when there is neither a positive reading nor a photo path.
-            if ((depto.Mle_Lectura_Actual <= 0) && String.IsNullOrWhiteSpace(depto.Mle_Imagen_Ruta))
+            // Rejected unless there is both a positive reading and a photo path to send.
+            if ((depto.Mle_Lectura_Actual <= 0) || String.IsNullOrWhiteSpace(depto.Mle_Imagen_Ruta))
             {
                 return SetError(1, "El Departamento no tiene una nueva lectura para enviar.");
             }else

@@ -123,7 +123,13 @@ namespace Solmenix.Droid
 
 
                     //recortar la imagen
+                    Bitmap completa = b;
                     b = Bitmap.CreateBitmap(b, (int)p1.X, (int)p1.Y, (int)(p2.X - p1.X), (int)(p2.Y - p1.Y));
+                    // Android hands back the same bitmap when the cut is the whole picture.
+                    if (b != completa)
+                    {
+                        completa.Recycle();
+                    }
 
 
                     //rotar la imagen segun sea necesario
@@ -156,6 +162,7 @@ namespace Solmenix.Droid
                     {
                         b.Compress(Bitmap.CompressFormat.Jpeg, 75, file);
                     }
+                    b.Recycle();
                     ret = true;
                 }
                 catch (Java.IO.FileNotFoundException e)
@@ -163,6 +170,11 @@ namespace Solmenix.Droid
                     System.Console.Out.WriteLine(e.Message);
                 }
                 catch (Java.IO.IOException e)
+                {
+                    System.Console.Out.WriteLine(e.Message);
+                }
+                // A frame that runs past the picture, or storage that refuses the file.
+                catch (System.Exception e) when (e is Java.Lang.IllegalArgumentException || e is System.IO.IOException || e is UnauthorizedAccessException)
                 {
                     System.Console.Out.WriteLine(e.Message);
                 }
@@ -184,6 +196,7 @@ namespace Solmenix.Droid
             Matrix matrix = new Matrix();
             matrix.PostRotate(degree);
             Bitmap rotatedImg = Bitmap.CreateBitmap(img, 0, 0, img.Width, img.Height, matrix, true);
+            img.Recycle();
             return rotatedImg;
         }
 

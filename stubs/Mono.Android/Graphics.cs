@@ -41,6 +41,9 @@ namespace Android.Graphics
             return new Bitmap(result);
         }
 
+        /// <summary>Frees the pixels at once; the bitmap can't be used after.</summary>
+        public void Recycle() => Skia.Dispose();
+
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             using (var data = Skia.Encode(format.Skia, quality))

@@ -43,6 +43,23 @@ namespace Solmenix.Tests
         }
 
         [Fact]
+        public void AFrameOffThePictureOrAFailedSaveKeepsThePreviewOn()
+        {
+            using (var t = new TestPhone())
+            {
+                t.OpenApartment();
+                t.Do("type txtMle_Lectura 1234.5", "tap Capturar Lectura", "wait 600", "touch 1000 300", "wait 600", "touch 900 900", "tap Tomar Foto y Continuar");
+                var folder = Path.Combine(t.Root, "phone", "sdcard", "data", "Solmenix");
+                Directory.CreateDirectory(Path.GetDirectoryName(folder));
+                File.WriteAllText(folder, ""); // a file where the photo folder goes: saving fails
+                t.Do("wait 600", "touch 100 300", "wait 600", "touch 900 900", "tap Tomar Foto y Continuar");
+                File.Delete(folder);
+                Assert.DoesNotContain("Lectura Guardada", t.Phone.Output);
+                t.Expect("tap Tomar Foto y Continuar", "ALERT Éxito: Lectura Guardada.");
+            }
+        }
+
+        [Fact]
         public void TouchesWithin500MsAreIgnoredAndVolverClosesTheCamera()
         {
             using (var t = new TestPhone())

@@ -26,11 +26,14 @@ namespace Solmenix.Tests
         }
 
         [Fact]
-        public void AnApartmentWithoutAReadingIsRefused()
+        public void AnApartmentWithoutAReadingOrAPhotoIsRefused()
         {
-            var envio = new clsLectura_Envia(new ClsDepto { ID_Depto = 1, ID_Edificio = 1 });
-            Assert.False(envio.enviaLectura());
-            Assert.Equal("El Departamento no tiene una nueva lectura para enviar.", envio.ErrorDesc);
+            foreach (var depto in new[] { new ClsDepto { ID_Depto = 1, ID_Edificio = 1 }, new ClsDepto { ID_Depto = 1, ID_Edificio = 1, Mle_Lectura_Actual = 1100 } })
+            {
+                var envio = new clsLectura_Envia(depto);
+                Assert.False(envio.enviaLectura());
+                Assert.Equal("El Departamento no tiene una nueva lectura para enviar.", envio.ErrorDesc);
+            }
         }
 
         [Fact]
