@@ -29,8 +29,10 @@ namespace Solmenix
 
         public static byte[] GetHash(this string inputString)
         {
-            HashAlgorithm algorithm = SHA256.Create();
-            return algorithm.ComputeHash(Encoding.UTF8.GetBytes(inputString));
+            using (HashAlgorithm algorithm = SHA256.Create())
+            {
+                return algorithm.ComputeHash(Encoding.UTF8.GetBytes(inputString));
+            }
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Solmenix
 					cargaRegistrosPendientes();
 					removeActivityIndicator();
 					DisplayAlert("Envío de Lecturas", String.Format("Finalizado. Enviados {0} de {1} ( {2} % ).", enviados, totales,
-						((double)enviados / (double)totales * 100).ToString("0.00")), "OK");
+						(totales == 0 ? 0 : (double)enviados / (double)totales * 100).ToString("0.00")), "OK");
 				});
 		}
 

@@ -33,11 +33,16 @@ namespace Solmenix.Droid
                 oPic = new PictureCatch();
                 oPic.OnPictureCatch_AngleRotation_Change += OPic_OnPictureCatch_AngleRotation_Change;
                 oPic.OnFotoTomada += OPic_OnFotoTomada;
+                // The lambdas read neTemp when they run, so they reach whichever element is
+                // current.
+                cameraPreview.OnCameraPreview_Touch += (x, y) => { neTemp.CameraPreview_Touch(x, y); };
+                cameraPreview.OnCameraPreview_SurfaceChanged += () => { neTemp.CameraPreview_SurfaceChanged(); };
             }
 
             if (e.OldElement != null)
             {
                 e.OldElement.OnTakePhoto -= NewElement_OnTakePhoto;
+                cameraPreview.Preview.Release();
             }
 
             if (e.NewElement != null)
@@ -61,11 +66,6 @@ namespace Solmenix.Droid
                 neTemp.WidthPixels = cameraPreview.WidthPixels;
                 neTemp.OnRealPixelsPreview_Change += NeTemp_OnRealPixelsPreview_Change;
 
-
-                // The lambdas read neTemp when they run, so they reach whichever element is
-                // current.
-                cameraPreview.OnCameraPreview_Touch += (x, y) => { neTemp.CameraPreview_Touch(x, y); };
-                cameraPreview.OnCameraPreview_SurfaceChanged += () => { neTemp.CameraPreview_SurfaceChanged(); };
             }
         }
 
@@ -98,6 +98,7 @@ namespace Solmenix.Droid
             if (disposing)
             {
                 Control.Preview.Release();
+                oPic.Dispose();
             }
 
             base.Dispose(disposing);

@@ -27,11 +27,13 @@ namespace Solmenix.Droid
         public event FotoTomadaHandler OnFotoTomada;
         public delegate void FotoTomadaHandler(string fullPath);
 
+        DeviceMotion.Plugin.Abstractions.SensorValueChangedEventHandler sensorValueChanged;
+
         public PictureCatch()
         {
             //abrir el sensor de acelerometro
             DeviceMotion.Plugin.CrossDeviceMotion.Current.Start(DeviceMotion.Plugin.Abstractions.MotionSensorType.Accelerometer, DeviceMotion.Plugin.Abstractions.MotionSensorDelay.Default);
-            DeviceMotion.Plugin.CrossDeviceMotion.Current.SensorValueChanged += (s, a) =>
+            DeviceMotion.Plugin.CrossDeviceMotion.Current.SensorValueChanged += sensorValueChanged = (s, a) =>
             {
                 // Check type
                 switch (a.SensorType)
@@ -81,6 +83,14 @@ namespace Solmenix.Droid
                 angleRotation_Prev = angleRotation;
             };
             
+        }
+
+        // Stops the accelerometer and lets go of its handler, so a closed camera's catcher is not kept alive.
+        protected override void Dispose(bool disposing)
+        {
+            DeviceMotion.Plugin.CrossDeviceMotion.Current.Stop(DeviceMotion.Plugin.Abstractions.MotionSensorType.Accelerometer);
+            DeviceMotion.Plugin.CrossDeviceMotion.Current.SensorValueChanged -= sensorValueChanged;
+            base.Dispose(disposing);
         }
 
         void Android.Hardware.Camera.IPictureCallback.OnPictureTaken(byte[] data, Android.Hardware.Camera camera)
