@@ -124,11 +124,11 @@ namespace Solmenix
         }
 
         /// <summary>
-        /// Always records code 1. The message is the prefix v followed by the exception message.
+        /// Always records code 1. The message is errorDesc followed by the exception message.
         /// </summary>
-        public bool SetError(Exception ex, string v)
+        public bool SetError(Exception ex, string errorDesc)
         {
-            return SetError(1, string.Format("{0} {1}", v, ex.Message));
+            return SetError(1, string.Format("{0} {1}", errorDesc, ex.Message));
         }
 
         /// <summary>

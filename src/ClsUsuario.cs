@@ -13,7 +13,7 @@ namespace Solmenix
             public string Usu_Contraseña { get; set; }
 
             [Ignore]
-            public IEnumerable<ClsUsuario> lstUsusarioConcatenado { get; set; }
+            public IEnumerable<ClsUsuario> lstUsuarioConcatenado { get; set; }
 
             public ClsUsuario()
             {
@@ -48,11 +48,11 @@ namespace Solmenix
                 if (GetDato<int>() > 0)
                 {
                     Sentencia = $"SELECT * FROM {Tabla} WHERE Usu_Alias = '{alias}' AND Usu_Contraseña = '{ClsCrypExt.DoubleHashString(Usu_Contraseña)}'";
-                    using (ClsDbSupport cnnn = new ClsDbSupport())
+                    using (ClsDbSupport db = new ClsDbSupport())
                     {
-                        lstUsusarioConcatenado = cnnn.GetListDb<ClsUsuario>(Sentencia);
+                        lstUsuarioConcatenado = db.GetListDb<ClsUsuario>(Sentencia);
 
-                        foreach (ClsUsuario item in lstUsusarioConcatenado)
+                        foreach (ClsUsuario item in lstUsuarioConcatenado)
                         {
                             // With several matching rows the last one read wins; the count above
                             // guarantees at least one.

@@ -28,7 +28,7 @@ namespace Solmenix
                 using (wsSolmenix _wsSolmenix = new wsSolmenix())
                 {
                     // The whole photo file is read into memory and sent along with its path.
-                    String[] r = _wsSolmenix.Depto_Lectura(
+                    String[] respuesta = _wsSolmenix.Depto_Lectura(
                             depto.ID_Depto
                           , depto.ID_Edificio
                           , depto.Mle_Fecha_Lectura_Actual
@@ -40,7 +40,7 @@ namespace Solmenix
                     // Only the first reply element is used. Error 0 means the reading was
                     // confirmed: the photo is deleted and the returned record replaces the local
                     // row. Any other code leaves local data as it was.
-                    foreach (String d in r)
+                    foreach (String d in respuesta)
                     {
                         using (ClsDepto oDepto = JsonConvert.DeserializeObject<ClsDepto>(d))
                         {
