@@ -49,10 +49,10 @@ namespace Solmenix
         public delegate void CameraPreview_SurfaceChangedHandler();
         public event CameraPreview_SurfaceChangedHandler OnCameraPreview_SurfaceChanged;
 
-        public delegate void PictureCatch_AngleRotation_ChangeHandler(int a);
+        public delegate void PictureCatch_AngleRotation_ChangeHandler(int angleRotation);
         public event PictureCatch_AngleRotation_ChangeHandler OnPictureCatch_AngleRotation_Change;
 
-        public delegate void OnRealPixelsPreview_ChangeHandler(int a);
+        public delegate void OnRealPixelsPreview_ChangeHandler(int realPixelsPreview);
         public event OnRealPixelsPreview_ChangeHandler OnRealPixelsPreview_Change;
 
         public delegate void FotoTomadaHandler(string fullPath);
@@ -84,9 +84,9 @@ namespace Solmenix
         /// angleRotation is set before the event fires, so handlers that read the property see the
         /// new angle.
         /// </summary>
-        public void PictureCatch_AngleRotation_Change(int a)
+        public void PictureCatch_AngleRotation_Change(int angleRotation)
         {
-            this.angleRotation = a;
+            this.angleRotation = angleRotation;
             if (this.OnPictureCatch_AngleRotation_Change != null)
                 this.OnPictureCatch_AngleRotation_Change(this.angleRotation);
         }
@@ -101,9 +101,9 @@ namespace Solmenix
         /// <summary>
         /// The cast truncates toward zero, so 719.8 becomes 719 and -2.5 becomes -2.
         /// </summary>
-        public void SetRealPixelsPreview(Double v2)
+        public void SetRealPixelsPreview(Double realPixelsPreview)
         {
-            this.RealPixelsPreview = (int)v2;
+            this.RealPixelsPreview = (int)realPixelsPreview;
             if (this.OnRealPixelsPreview_Change != null)
                 this.OnRealPixelsPreview_Change(this.RealPixelsPreview);
         }

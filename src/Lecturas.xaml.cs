@@ -274,10 +274,10 @@ namespace Solmenix
         {
             // Taps less than 500 ms after the last accepted one are ignored, so a single touch
             // does not record two corners.
-            if ((DateTime.Now - this.d).TotalMilliseconds < 500)
+            if ((DateTime.Now - this.lastTouch).TotalMilliseconds < 500)
                 return;
             guardaPunto(x, y);
-            this.d = DateTime.Now;
+            this.lastTouch = DateTime.Now;
         }
 
         void guardaPunto(int x, int y)
@@ -285,8 +285,8 @@ namespace Solmenix
             // At 0 or 180 degrees, taps write into the landscape pair (slots 0-1). Otherwise they
             // write into the portrait pair (slots 2-3). Every second tap closes the pair and
             // redraws the frame.
-            int devicePositionHeihgt = Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2;
-            puntos[pointCount + devicePositionHeihgt] = new Point(x , y);
+            int devicePositionHeight = Cp.angleRotation == 0 || Cp.angleRotation == 180 ? 0 : 2;
+            puntos[pointCount + devicePositionHeight] = new Point(x , y);
             if (pointCount == 0)
             {
                 pointCount++;
@@ -403,7 +403,7 @@ namespace Solmenix
         public Point[] puntosConfirmados = new Point[4];
 
         public int pointCount = 0;
-        public DateTime d = DateTime.Now;
+        public DateTime lastTouch = DateTime.Now;
 
         public int testPoint { get; set; } = 0;
 

@@ -17,7 +17,7 @@ namespace Solmenix.Droid
     {
         CameraPreview cameraPreview;
         PictureCatch oPic;
-        Solmenix.CameraPreview neTemp;
+        Solmenix.CameraPreview currentElement;
 
         protected override void OnElementChanged(ElementChangedEventArgs<Solmenix.CameraPreview> e)
         {
@@ -33,10 +33,10 @@ namespace Solmenix.Droid
                 oPic = new PictureCatch();
                 oPic.OnPictureCatch_AngleRotation_Change += OPic_OnPictureCatch_AngleRotation_Change;
                 oPic.OnFotoTomada += OPic_OnFotoTomada;
-                // The lambdas read neTemp when they run, so they reach whichever element is
+                // The lambdas read currentElement when they run, so they reach whichever element is
                 // current.
-                cameraPreview.OnCameraPreview_Touch += (x, y) => { neTemp.CameraPreview_Touch(x, y); };
-                cameraPreview.OnCameraPreview_SurfaceChanged += () => { neTemp.CameraPreview_SurfaceChanged(); };
+                cameraPreview.OnCameraPreview_Touch += (x, y) => { currentElement.CameraPreview_Touch(x, y); };
+                cameraPreview.OnCameraPreview_SurfaceChanged += () => { currentElement.CameraPreview_SurfaceChanged(); };
             }
 
             if (e.OldElement != null)
@@ -47,40 +47,40 @@ namespace Solmenix.Droid
 
             if (e.NewElement != null)
             {
-                neTemp = e.NewElement;
+                currentElement = e.NewElement;
 
 
 
 
                 // The element's Camera value is cast to the Android camera index, and that camera
                 // is opened for each new element.
-                cameraPreview.Preview = Camera.Open((int)neTemp.Camera);
+                cameraPreview.Preview = Camera.Open((int)currentElement.Camera);
 
-                neTemp.OnTakePhoto += NewElement_OnTakePhoto;
+                currentElement.OnTakePhoto += NewElement_OnTakePhoto;
 
 
                 // These sizes are copied once when the element is attached. Later changes in the
                 // native preview are not pushed to the element.
-                neTemp.maxHeight = cameraPreview.maxHeight;
-                neTemp.maxWidth = cameraPreview.maxWidth;
-                neTemp.WidthPixels = cameraPreview.WidthPixels;
-                neTemp.OnRealPixelsPreview_Change += NeTemp_OnRealPixelsPreview_Change;
+                currentElement.maxHeight = cameraPreview.maxHeight;
+                currentElement.maxWidth = cameraPreview.maxWidth;
+                currentElement.WidthPixels = cameraPreview.WidthPixels;
+                currentElement.OnRealPixelsPreview_Change += CurrentElement_OnRealPixelsPreview_Change;
 
             }
         }
 
         private void OPic_OnFotoTomada(string fullPath)
         {
-            neTemp.FotoTomada(fullPath);
+            currentElement.FotoTomada(fullPath);
         }
 
-        private void NeTemp_OnRealPixelsPreview_Change(int a)
+        private void CurrentElement_OnRealPixelsPreview_Change(int realPixelsPreview)
         {
-            oPic.RealPixelsPreview = a;
+            oPic.RealPixelsPreview = realPixelsPreview;
         }
         private void OPic_OnPictureCatch_AngleRotation_Change(int _angleRotation)
         {
-            neTemp.PictureCatch_AngleRotation_Change(_angleRotation);
+            currentElement.PictureCatch_AngleRotation_Change(_angleRotation);
         }
 
         private void NewElement_OnTakePhoto(object sender, Point[] puntos)

@@ -105,18 +105,18 @@ namespace Solmenix.Droid
 
 
             Xamarin.Forms.Point p1, p2;
-            int c = 0;
+            int devicePositionHeight = 0;
 
             if (angle == 90 || angle == 270)
             {
-                c = 2;
+                devicePositionHeight = 2;
             }           
             // Pick the corner pair (0,1 upright, 2,3 sideways), swap X and Y and mirror X against
             // RealPixelsPreview to map the preview frame onto the captured image. Example: with
             // RealPixelsPreview 1000 and points (100,200),(400,600), p1 becomes (200,600) and p2
             // becomes (600,900).
-            p1 = new Xamarin.Forms.Point(Math.Min(puntos[c].Y, puntos[c + 1].Y), RealPixelsPreview - Math.Max(puntos[c].X, puntos[c + 1].X));
-            p2 = new Xamarin.Forms.Point(Math.Max(puntos[c].Y, puntos[c + 1].Y), RealPixelsPreview - Math.Min(puntos[c].X, puntos[c + 1].X));
+            p1 = new Xamarin.Forms.Point(Math.Min(puntos[devicePositionHeight].Y, puntos[devicePositionHeight + 1].Y), RealPixelsPreview - Math.Max(puntos[devicePositionHeight].X, puntos[devicePositionHeight + 1].X));
+            p2 = new Xamarin.Forms.Point(Math.Max(puntos[devicePositionHeight].Y, puntos[devicePositionHeight + 1].Y), RealPixelsPreview - Math.Min(puntos[devicePositionHeight].X, puntos[devicePositionHeight + 1].X));
             camera.StopPreview();
 
             if (data != null)
