@@ -24,8 +24,8 @@ namespace Solmenix
                 
                 // Suggestions are rebuilt from Before_TextChanged, while TextChanged only resets
                 // the list's item template.
-                Before_TextChanged += RicAutoComplete_TextChanged;
-                this.TextChanged += RicAutoComplete_TextChanged1;
+                Before_TextChanged += RicAutoComplete_Before_TextChanged;
+                this.TextChanged += RicAutoComplete_TextChanged;
 
                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
                 _entText.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
@@ -68,12 +68,12 @@ namespace Solmenix
 
         #endregion
 
-        private void RicAutoComplete_TextChanged1(object sender, TextChangedEventArgs e)
+        private void RicAutoComplete_TextChanged(object sender, TextChangedEventArgs e)
         {
             // A new template is built on every text change.
             _lstSuggestions.ItemTemplate = new DataTemplate(typeof(Suggestion_CustomCell));
         }
-        private void RicAutoComplete_TextChanged(object sender, TextChangedEventArgs e)
+        private void RicAutoComplete_Before_TextChanged(object sender, TextChangedEventArgs e)
         {
 
             switch (Type)
@@ -82,16 +82,14 @@ namespace Solmenix
                     using (var objClass = new ClsUsuario())
                     {
                         objClass.TextoBusqueda = this.Text;
-                        var sug = objClass.GetAutocompleteList();
-                        this.Suggestions = sug;
+                        this.Suggestions = objClass.GetAutocompleteList();
                     }
                     break;
                 case ("Edificio"):
                     using (var objClass = new ClsEdificio())
                     {
                         objClass.TextoBusqueda = this.Text;
-                        var sug = objClass.GetAutocompleteList();
-                        this.Suggestions = sug;
+                        this.Suggestions = objClass.GetAutocompleteList();
                     }
                     break;
                 case ("Depto"):
@@ -107,8 +105,7 @@ namespace Solmenix
                         }
 
                         objClass.TextoBusqueda = this.Text;
-                        var sug = objClass.GetAutocompleteList();
-                        this.Suggestions = sug;
+                        this.Suggestions = objClass.GetAutocompleteList();
                     }
                     break;
             }
