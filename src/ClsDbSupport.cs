@@ -38,7 +38,7 @@ namespace Solmenix
             try
             {
                 SQLiteAsyncConnection con = new SQLiteAsyncConnection(path);
-                CreateTablesResult creacion = con.CreateTablesAsync(CreateFlags.None, typeof(T)).Result;
+                con.CreateTablesAsync(CreateFlags.None, typeof(T)).Wait();
                 return SetError(0, "Database created");
             }
             catch (SQLiteException ex)
@@ -103,16 +103,14 @@ namespace Solmenix
         {
             using (SQLiteConnection conn = new SQLiteConnection(path))
             {
-                var c = conn.CreateCommand(_Sentencia, "");
-                return c.ExecuteQuery<T>();
+                return conn.CreateCommand(_Sentencia, "").ExecuteQuery<T>();
             }
         }
 
         public T GetDato<T>(string _Sentencia)
         {
             SQLiteAsyncConnection conn = new SQLiteAsyncConnection(path);
-            T result = conn.ExecuteScalarAsync<T>(_Sentencia).Result;
-            return (T)Convert.ChangeType(result, typeof(T));
+            return conn.ExecuteScalarAsync<T>(_Sentencia).Result;
         }
 
         /// <summary>

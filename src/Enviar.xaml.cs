@@ -148,7 +148,7 @@ namespace Solmenix
 				{
 					// Progress is shown with two decimals. For example, 3 of 8 shows "37.50 %".
 					activityLabel.Text = String.Format("Enviados {0} de {1} ( {2} % ).", enviados, totales,
-						((double)enviados / (double)totales * 100).ToString("0.00"));
+						((double)enviados / totales * 100).ToString("0.00"));
 				});
 		
 		}
@@ -163,12 +163,12 @@ namespace Solmenix
 					cargaRegistrosPendientes();
 					removeActivityIndicator();
 					DisplayAlert("Envío de Lecturas", String.Format("Finalizado. Enviados {0} de {1} ( {2} % ).", enviados, totales,
-						(totales == 0 ? 0 : (double)enviados / (double)totales * 100).ToString("0.00")), "OK");
+						(totales == 0 ? 0 : (double)enviados / totales * 100).ToString("0.00")), "OK");
 				});
 		}
 
 		/// <summary>
-		/// The overlay pieces are removed in the reverse role of how they were added. Each one is
+		/// The three overlay pieces that fixActivityIndicator added are removed. Each one is
 		/// taken out of myRelativelayout by reference.
 		/// </summary>
 		void removeActivityIndicator()

@@ -340,11 +340,11 @@ namespace Solmenix
                 //Comienzo del rectangulo
                 upperleftX += this.leftMargin;
 
-                var cuadroBlanco = new XFShapeView.ShapeView
+                box = new XFShapeView.ShapeView
                 {
                     ShapeType = ShapeType.Box,
-                    HeightRequest = (int)(bottomrightY),
-                    WidthRequest = (int)(bottomrightX),
+                    HeightRequest = bottomrightY,
+                    WidthRequest = bottomrightX,
                     Color = Color.Transparent,
                     HorizontalOptions = LayoutOptions.Center,
                     CornerRadius = 0,
@@ -352,8 +352,6 @@ namespace Solmenix
                     BorderWidth = 2,
                     Margin = new Thickness(upperleftX, upperleftY, 0, 0)
                 };
-
-                box = cuadroBlanco;
 
                 myStackLayout.Children.Insert(1, this.box);
             } catch {
@@ -373,8 +371,7 @@ namespace Solmenix
 
         Point scalePunto(Point point)
         {
-            Point puntoReal = new Point(scalePunto(point.X), scalePunto(point.Y));
-            return puntoReal;
+            return new Point(scalePunto(point.X), scalePunto(point.Y));
         }
 
         /// <summary>
