@@ -66,9 +66,9 @@ namespace Solmenix
                 Device.BeginInvokeOnMainThread(() => {
                     
                     if (resp) {
-                        var sImport = new MasterDetail();
-                        NavigationPage.SetHasNavigationBar(sImport, false);
-                        Navigation.PushAsync(sImport);
+                        var menu = new MasterDetail();
+                        NavigationPage.SetHasNavigationBar(menu, false);
+                        Navigation.PushAsync(menu);
                     } else {
                         DisplayAlert("Alerta", oUsu.ErrorDesc, "OK");
                     }
